@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class editWindow : MonoBehaviour {
+
+    public Transform NameField;
+    public User User;
+    public Transform answer; //its a text on the bottom
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    public void InitWindow(User u)
+    {
+        User = u;
+        NameField.GetComponent<UnityEngine.UI.InputField>().text = u.name;
+        answer.GetComponent<UnityEngine.UI.Text>().text = string.Empty;
+    }
+
+    public void SaveChanges()
+    {
+        // Reads the InputField's child Text rather than the field itself, so this relies on a
+        // child named "Text".
+        User.name = NameField.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text;
+        GameManager.Instance.UserContainer.Save();
+
+        answer.GetComponent<UnityEngine.UI.Text>().text = "Changes were Saved";
+    }
+
+    public void Close()
+    {
+
+        // Asks the sibling "UserEdit" to reload before hiding, so renamed users show up in the
+        // list.
+        this.transform.parent.FindChild("UserEdit").GetComponent<UserEdit>().CheckForUserLoad();
+        this.gameObject.SetActive(false);
+    }
+}
