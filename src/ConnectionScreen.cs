@@ -39,7 +39,7 @@ public class ConnectionScreen : MonoBehaviour
 		StartBtn.GetComponent<Button>().interactable = true;
 	}
 
-	void OnPlayerDisConnected(NetworkPlayer p){
+	void OnPlayerDisconnected(NetworkPlayer p){
         
 		StartBtn.gameObject.SetActive(false);
 		LFNO.gameObject.SetActive(true);

@@ -59,7 +59,7 @@ public class GameServer : MonoBehaviour
 			//### Used the string password to register random game so only players that join that game can play
 			myNat = nat;
 			Debug.Log("CREATEQUICKSERVER -" + myNat);
-			Network.incomingPassword = "Q41ckp14Y";
+			Network.incomingPassword = "QUICK_GAME_PASSWORD";
 			//### Use NAT punchthrough when there is no public address.
 			bool nat2 = !Network.HavePublicAddress();
 			// An existing connection is dropped first, since a server cannot start while

@@ -317,7 +317,7 @@ public class OnlineBoard : MonoBehaviour {
 		}
 	}
 
-	void OnPlayerDisConnected(NetworkPlayer p)
+	void OnPlayerDisconnected(NetworkPlayer p)
 	{
 
 		if(CurrentGamePhase != GamePhases.EndGame)

@@ -76,8 +76,8 @@ public class OnlineGamePiece : MonoBehaviour {
     {
         if (Active)
         {
-            // The host sets its own material and sends the RPC to others. The guest sends to the
-            // server only, so it sees no hover change unless the server relays it.
+            // The host sets its own material and sends the RPC to others. The guest sends to all,
+            // itself included, so both boards show the hover.
             if (transform.parent.GetComponent<OnlinePlayer>().IsServerPlayer)
             {
                 if (Network.isServer)
@@ -90,7 +90,7 @@ public class OnlineGamePiece : MonoBehaviour {
                     // The guest may highlight host pieces only while attacking them.
                     if (transform.parent.parent.GetComponent<OnlineBoard>().CurrentGamePhase == OnlineBoard.GamePhases.Attack)
                     {
-                        GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.Server, 0);
+                        GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.All, 0);
                     }
                 }
             }
@@ -98,7 +98,7 @@ public class OnlineGamePiece : MonoBehaviour {
             {
                 if (Network.isClient)
                 {
-                    GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.Server, 0);
+                    GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.All, 0);
                 }
                 else
                 {
@@ -131,7 +131,7 @@ public class OnlineGamePiece : MonoBehaviour {
             {
                 if (transform.parent.parent.GetComponent<OnlineBoard>().CurrentGamePhase == OnlineBoard.GamePhases.Attack)
                 {
-                    GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.Server, 1);
+                    GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.All, 1);
                 }
             }
         }
@@ -139,7 +139,7 @@ public class OnlineGamePiece : MonoBehaviour {
         {
             if (Network.isClient)
             {
-                GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.Server, 1);
+                GetComponent<NetworkView>().RPC("ChangeMaterial", RPCMode.All, 1);
             }
             else
             {
@@ -183,7 +183,7 @@ public class OnlineGamePiece : MonoBehaviour {
                         //Server Player
                         if (transform.parent.parent.GetComponent<OnlineBoard>().CurrentGamePhase == OnlineBoard.GamePhases.Attack)
                         {
-                            GetComponent<NetworkView>().RPC("Attack", RPCMode.Server);
+                            GetComponent<NetworkView>().RPC("Attack", RPCMode.All);
                         }
                     }
                 }
@@ -192,16 +192,16 @@ public class OnlineGamePiece : MonoBehaviour {
                     //Client Player
                     if (Network.isClient)
                     {
-                        // The guest only asks the server. The click takes effect on the guest once
-                        // the server runs the RPC and relays it.
-                        GetComponent<NetworkView>().RPC("PlaySound", RPCMode.Server, 2);
+                        // The guest sends to all, itself included, so the click runs on both
+                        // boards.
+                        GetComponent<NetworkView>().RPC("PlaySound", RPCMode.All, 2);
                         switch (transform.parent.parent.GetComponent<OnlineBoard>().CurrentGamePhase)
                         {
                             case OnlineBoard.GamePhases.ChoosePiece:
-                                GetComponent<NetworkView>().RPC("ChoosePiece", RPCMode.Server);
+                                GetComponent<NetworkView>().RPC("ChoosePiece", RPCMode.All);
                                 break;
                             case OnlineBoard.GamePhases.Move:
-                                GetComponent<NetworkView>().RPC("Move", RPCMode.Server);
+                                GetComponent<NetworkView>().RPC("Move", RPCMode.All);
                                 break;
                         }
                     }

@@ -37,11 +37,7 @@ public class TournamentConnectionScreen : MonoBehaviour {
     }
 
 
-    /// <summary>
-    /// Unity calls OnPlayerDisconnected, so with this casing the method is not invoked by the
-    /// engine.
-    /// </summary>
-    void OnPlayerDisConnected(NetworkPlayer p)
+    void OnPlayerDisconnected(NetworkPlayer p)
     {
         StartBtn.gameObject.SetActive(false);
         LFNO.gameObject.SetActive(true);

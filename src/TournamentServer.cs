@@ -52,7 +52,7 @@ public class TournamentServer : MonoBehaviour {
 		{
 			myNat = nat;
 			Debug.Log("CREATEQUICKSERVER -"+myNat);
-		Network.incomingPassword = "SERVER_PASSWORD_PLACEHOLDER";
+		Network.incomingPassword = "TOURNAMENT_PASSWORD_PLACEHOLDER";
 		bool useNat = !Network.HavePublicAddress();
 		if(Network.peerType == NetworkPeerType.Disconnected)
 		{
@@ -69,7 +69,7 @@ public class TournamentServer : MonoBehaviour {
 			
 		}
 		
-		MasterServer.RegisterHost("MiraToTournament", "Tournament Game", nat);
+		MasterServer.RegisterHost("TheDragonCodeTournament", "Tournament Game", nat);
 		}
 	}
 	

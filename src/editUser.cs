@@ -40,13 +40,13 @@ public class editUser : MonoBehaviour {
     public void Delete()
     {
         Debug.Log("UserDeleted");
-        // The user list is changed and saved before the settings screen is rebuilt, so Activate
+        // The user list is changed and saved before the settings screen is rebuilt, so CheckForUserLoad
         // sees the list without the removed user.
         GameManager.Instance.UserContainer.Users.Remove(myUser);
         GameManager.Instance.UserContainer.Save();
 
-        // Walks two parents up and then searches ancestors for EditSetting, so this row must stay
+        // Walks two parents up and then searches ancestors for UserEdit, so this row must stay
         // nested at that depth.
-        this.transform.parent.parent.GetComponentInParent<EditSetting>().Activate();
+        this.transform.parent.parent.GetComponentInParent<UserEdit>().CheckForUserLoad();
     }
 }
