@@ -56,7 +56,7 @@ namespace UnityEngine
     }
 
     /// <summary>One line-based TCP connection to the other peer.</summary>
-    class Link
+    class Link : IDisposable
     {
         public TcpClient tcp;
         public StreamReader reader;
@@ -71,6 +71,8 @@ namespace UnityEngine
             reader = new StreamReader(s);
             writer = new StreamWriter(s) { AutoFlush = true };
         }
+
+        public void Dispose() { tcp.Close(); }
 
         public void Send(string line) { try { lock (writer) writer.WriteLine(line); } catch (Exception) { } }
 
@@ -322,44 +324,44 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Talks to the master server stand-in: one request a connection, one line each way
-    /// (a list answers a line a host).</summary>
+    /// <summary>Talks to the master server stand-in. A list is one request a connection (a line a
+    /// host); a registered host keeps its connection open, and the master drops the host when it
+    /// closes.</summary>
     public static class MasterServer
     {
         public static string ipAddress;
         public static int port;
         static HostData[] hosts = new HostData[0];
         static string[] registration;
+        static Link registered;
 
         public static void ClearHostList() { hosts = new HostData[0]; }
         public static HostData[] PollHostList() { return hosts; }
 
-        static string[] Ask(string request)
+        static Link Open()
         {
             IPEndPoint end = Hosts.Resolve(ipAddress, port);
-            using (var tcp = new TcpClient(end.Address.ToString(), end.Port))
-            {
-                var link = new Link(tcp);
-                link.writer.WriteLine(request);
-                return link.reader.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-            }
+            return new Link(new TcpClient(end.Address.ToString(), end.Port));
         }
 
-        static void Request(string request, Action<string[]> done)
+        static void Failed()
         {
-            string[] answer;
-            try { answer = Ask(request); }
-            catch (Exception)
-            {
-                Network.inbox.Enqueue(() => Engine.Broadcast("OnFailedToConnectToMasterServer", NetworkConnectionError.ConnectionFailed));
-                return;
-            }
-            if (done != null) Network.inbox.Enqueue(() => done(answer));
+            Network.inbox.Enqueue(() => Engine.Broadcast("OnFailedToConnectToMasterServer", NetworkConnectionError.ConnectionFailed));
         }
 
         public static void RequestHostList(string gameType)
         {
-            Request("LIST\t" + gameType, lines =>
+            string[] lines;
+            try
+            {
+                using (var link = Open())
+                {
+                    link.Send("LIST\t" + gameType);
+                    lines = link.reader.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                }
+            }
+            catch (Exception) { Failed(); return; }
+            Network.inbox.Enqueue(() =>
             {
                 hosts = lines.Select(l => l.Split('\t')).Select(f => new HostData
                 {
@@ -380,15 +382,21 @@ namespace UnityEngine
         internal static void Update()
         {
             if (registration == null || !Network.isServer) return;
-            Request(string.Join("\t", "REGISTER", registration[0], registration[1], registration[2], registration[3],
-                Network.listenPort, Network.connections + 1, Network.maxConnections + 1, !Network.HavePublicAddress()),
-                lines => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded));
+            try
+            {
+                if (registered == null) registered = Open();
+                registered.Send(string.Join("\t", "REGISTER", registration[0], registration[1], registration[2], registration[3],
+                    Network.listenPort, Network.connections + 1, Network.maxConnections + 1, !Network.HavePublicAddress()));
+                if (registered.reader.ReadLine() != "OK") throw new IOException();
+            }
+            catch (Exception) { registered = null; Failed(); return; }
+            Network.inbox.Enqueue(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded));
         }
 
         public static void UnregisterHost()
         {
-            if (registration == null) return;
-            Request("UNREGISTER\t" + registration[0], null);
+            registered?.tcp.Close();
+            registered = null;
             registration = null;
         }
     }

@@ -55,7 +55,7 @@ namespace UnityEngine
         public Sprite(string name) { this.name = name; }
     }
 
-    public class Renderer : Component { public Material material; }
+    public class Renderer : Component { public Material material = new Material("Default-Material"); }
     public class BoxCollider : Behaviour { }
     public class TextMesh : Component { public string text = string.Empty; }
 
