@@ -216,7 +216,7 @@ public static class Scenes
         var edit = Make("UserEdit", content.transform);
         var userEdit = edit.AddComponent<UserEdit>();
         userEdit.Content = Make("List", edit.transform).transform;
-        var popup = Make("Popup", content.transform);
+        var popup = Make("Popup", content.transform, false);
         for (int i = 0; i < 4; i++)
         {
             var row = Make("Row" + i, userEdit.Content);
@@ -233,7 +233,7 @@ public static class Scenes
         Press("Save", popup.transform, window.SaveChanges);
         Press("Close", popup.transform, window.Close);
 
-        var resetPopup = Make("ResetPopup", content.transform);
+        var resetPopup = Make("ResetPopup", content.transform, false);
         var yes = Make("Yes", resetPopup.transform);
         yes.AddComponent<Button>().onClick.AddListener(yes.AddComponent<resetSettings>().Reset);
         var no = Make("No", resetPopup.transform);

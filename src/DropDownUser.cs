@@ -13,8 +13,11 @@ public class DropDownUser : MonoBehaviour {
     {
         this.idTag = idTag;
         transform.FindChild("Name").GetComponent<Text>().text = name;
-        if (GetComponent<editUser>() != null)
-            GetComponent<editUser>().MyUser = GameManager.Instance.UserContainer.Users.Find(u => u.idTag == idTag);
+        // The row's user is handed on only when it changes: editUser removes the main user's delete
+        // button each time it is handed one.
+        User user = GameManager.Instance.UserContainer.Users.Find(u => u.idTag == idTag);
+        if (GetComponent<editUser>() != null && GetComponent<editUser>().MyUser != user)
+            GetComponent<editUser>().MyUser = user;
     }
 
     public void ChangeUser()
