@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Servers")]
+public class OnlineTests
+{
+    const string Facts = "ConnectingScreen/Canvas/BackgroundImage/RandomFacts";
+
+    /// <summary>Two peers in the lobby: the first hosts, the second finds and joins it.</summary>
+    static (Peer host, Peer guest) Match(string scene, string hostName, string guestName)
+    {
+        var host = new Peer(scene, hostName);
+        Assert.True(host.Shows(Facts, "shown \"Game Created [1].. Waiting For Player\"", 25));
+        var guest = new Peer(scene, guestName);
+        Assert.True(guest.WaitFor("Server Joined", 25));
+        Assert.True(host.WaitFor("Client Has Connected"));
+        return (host, guest);
+    }
+
+    static void Ready(Peer host, Peer guest)
+    {
+        host.Send("press ConnectingScreen/StartBtn");
+        guest.Send("press ConnectingScreen/StartBtn");
+        Assert.True(guest.WaitFor("Game Start"));
+    }
+
+    /// <summary>The board once both peers show the same one (each side's RPCs reach the other a
+    /// moment later).</summary>
+    static string Settled(Peer host, Peer guest)
+    {
+        string board = host.Board(), other = guest.Board();
+        for (int i = 0; i < 10 && board != other; i++)
+        {
+            board = host.Board();
+            other = guest.Board();
+        }
+        Assert.Equal(board, other);
+        return board;
+    }
+
+    /// <summary>The active peer chooses a piece and moves it; both boards then agree.</summary>
+    static void Turn(Peer host, Peer guest)
+    {
+        string board = host.Board();
+        bool hostTurn = board.Contains("turn Player1");
+        var peer = hostTurn ? host : guest;
+        peer.Send(hostTurn ? "click Board/Player1/Piece0" : "click Board/Player2/Piece0");
+        Assert.True(peer.WaitFor("Game Phase: Move"));
+        peer.Send(hostTurn ? "click Board/Grid/4x4" : "click Board/Grid/5x3");
+        Assert.True(host.WaitFor("Switching To"));
+        Assert.True(guest.WaitFor("Switching To"));
+        string after = Settled(host, guest);
+        Assert.Contains(hostTurn ? "turn Player2" : "turn Player1", after);
+        string row = after.Split('\n')[hostTurn ? 6 : 5];
+        Assert.Equal(hostTurn ? 'a' : 'b', row[3 + 2 * (hostTurn ? 4 : 5)]);
+    }
+
+    [Fact]
+    public void AQuickMatchIsFoundReadiedPlayedAndEnded()
+    {
+        var (host, guest) = Match("OnlineGame", "Alice", "Bob");
+        using (host)
+        using (guest)
+        {
+            Assert.True(guest.Shows("ConnectingScreen/Player1", "shown"));
+            Assert.True(host.Shows("ConnectingScreen/Player2", "shown"));
+
+            Ready(host, guest);
+            Assert.True(host.Shows("OnlineInterface/Canvas/Player2/Text", "shown \"Bob\""));
+            Assert.True(guest.Shows("OnlineInterface/Canvas/Player1/Text", "shown \"Alice\""));
+            Assert.True(host.Shows("TextObject/Canvas/Text", "shown \"Let The Battle Begin\"", 3));
+            Assert.True(guest.WaitFor("Switching To"));
+            Settled(host, guest);
+
+            Turn(host, guest);
+            Turn(host, guest);
+
+            guest.Send("press Board/Forfeit");
+            // The message waits behind the turn messages still queued.
+            Assert.True(host.Shows("TextObject/Canvas/Text", "shown \"The Winner Is Alice\"", 20));
+            Assert.True(guest.Shows("TextObject/Canvas/Text", "shown \"The Winner Is Alice\"", 5));
+
+            guest.Send("quit");
+            Assert.True(host.Shows("OnlineInterface/LeaveDialog", "shown"));
+            host.Send("press OnlineInterface/LeaveDialog/NewGame");
+            Assert.True(host.WaitFor("Scene loaded: OnlineGame"));
+            Assert.True(host.WaitFor("Start Refreshing..."));
+        }
+    }
+
+    /// <summary>Hosts registered straight with the master stand-in, kept while the test runs.</summary>
+    static List<TcpClient> Register(params string[] hosts)
+    {
+        var open = new List<TcpClient>();
+        foreach (string h in hosts)
+        {
+            var tcp = new TcpClient("127.0.0.1", 14040) { ReceiveTimeout = 5000 };
+            var writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
+            writer.WriteLine("REGISTER\t" + Guid.NewGuid().ToString("N") + "\tTheDragonCodeQuickGame\tQuick Game\t" + h + "\tFalse");
+            Assert.Equal("OK", new StreamReader(tcp.GetStream()).ReadLine());
+            open.Add(tcp);
+        }
+        return open;
+    }
+
+    [Fact]
+    public void TheHostListKeepsTheGamesThisNatCanReachAndSkipsFullOnes()
+    {
+        // comment, port, players, limit
+        var open = Register("1\t1\t1\t2", "2\t2\t1\t2", "3\t3\t1\t2", "1\t4\t2\t2");
+        try
+        {
+            foreach (var (nat, found) in new[] { ("LimitedNATPunchthroughSymmetric", 1), ("LimitedNATPunchthroughPortRestricted", 2), ("PublicIPIsConnectable", 3) })
+            {
+                Environment.SetEnvironmentVariable("UNITY_NAT_STATUS", nat);
+                using (var s = new Scene("OnlineGame", "Alice"))
+                    Assert.True(s.Until(() => s.Log.Contains(found + " have been found.")), nat + ":\n" + s.Log);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_NAT_STATUS", null);
+            open.ForEach(t => t.Close());
+        }
+    }
+
+    [Fact]
+    public void TheServerHostsUnderTheClassOfItsNatStatus()
+    {
+        using (var s = new Scene("OnlineGame", "Alice"))
+        {
+            var server = GameManager.Instance.transform.FindChild("Server").GetComponent<GameServer>();
+            foreach (var (nat, cls) in new[] { (ConnectionTesterStatus.PublicIPIsConnectable, "1"), (ConnectionTesterStatus.LimitedNATPunchthroughPortRestricted, "2"), (ConnectionTesterStatus.LimitedNATPunchthroughSymmetric, "3") })
+            {
+                server.NatStatus = nat;
+                server.IsReadyToBeServer();
+                Assert.Equal(cls, server.myNat);
+                Assert.True(Network.isServer);
+                server.CloseServer();
+            }
+            server.myNat = "unassigned";
+            server.NatStatus = ConnectionTesterStatus.PublicIPPortBlocked;
+            server.IsReadyToBeServer();
+            Assert.False(Network.isServer);
+            Assert.Equal("You Do Not Have The Capabilities To Create A Game: Public IP Port Blocked", s.Get<Text>(Facts).text);
+        }
+    }
+
+    [Fact]
+    public void AWrongPasswordDoesNotConnect()
+    {
+        using (var host = new Peer("OnlineGame", "Alice"))
+        {
+            Assert.True(host.Shows(Facts, "shown \"Game Created [1].. Waiting For Player\"", 25));
+            using (var s = new Scene("OnlineGame", "Bob"))
+            {
+                Assert.True(s.Until(() => MasterServer.PollHostList().Length == 1), s.Log);
+                Network.Connect(MasterServer.PollHostList()[0], "wrong");
+                // Any failure but a plain one reloads the scene to search again.
+                Assert.True(s.Until(() => s.Log.Contains("OnFailedToConnect"), 3));
+                s.Run(0.2f);
+                Assert.DoesNotContain("Connection Failed", s.Log);
+                Assert.Equal(2, s.Log.Split("Scene loaded: OnlineGame").Length - 1);
+                Assert.False(Network.isClient);
+            }
+            Assert.False(host.WaitFor("Client Has Connected", 0.5f));
+        }
+    }
+}
