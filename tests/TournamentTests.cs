@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Servers")]
+public class TournamentTests
+{
+    readonly Servers servers;
+
+    public TournamentTests(Servers servers) { this.servers = servers; }
+
+    static string Unique(string name) { return name + Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+    int Requests { get { return servers.Process.Output.Split("web: ").Length; } }
+
+    static void Register(Scene s, string user, string email, string password, string repeat)
+    {
+        foreach (var (field, text) in new[] { ("User", user), ("Email", email), ("Password", password), ("Repeat", repeat) })
+            s.Get<InputField>("Register/" + field).text = text;
+        s.Do("press Register/Button");
+    }
+
+    static string Message(Scene s, string form) { return s.Get<Text>(form + "/Message/Text").text; }
+
+    [Fact]
+    public void RegisterChecksItsFieldsAndTheNameThenLogsTheNewUserIn()
+    {
+        string name = Unique("alice");
+        using (var s = new Scene("TournamentLogin", "Alice"))
+        {
+            int before = Requests;
+            Register(s, "", "", "", "");
+            Assert.Equal("-Username Can't Be Empty \n-Email Can't Be Empty \n-Password Can't Be Empty \n*Please Repeat Password \n", Message(s, "Register"));
+            Register(s, name, "alice.example.org", "pw", "pw");
+            Assert.Equal("*Invalid Email \n", Message(s, "Register"));
+            Register(s, name, "alice@example.org", "pw", "px");
+            Assert.Equal("*Password Wasn't Repeated \n", Message(s, "Register"));
+            Assert.True(s.Get<Button>("Register/Button").interactable);
+            Assert.Equal(before, Requests);
+
+            Register(s, name, "alice@example.org", "pw", "pw");
+            Assert.True(s.Until(() => Engine.LoadedScene == "TournamentGame"));
+            Assert.Equal(name, PlayerPrefs.GetString("Username"));
+            Assert.Matches("^[0-9]+$", PlayerPrefs.GetString("TournamentID"));
+        }
+        using (var s = new Scene("TournamentLogin", "Alice"))
+        {
+            Register(s, name, "other@example.org", "pw", "pw");
+            Assert.True(s.Until(() => Message(s, "Register") == "*Sorry Username Is Already In Use \n"));
+            Assert.True(s.Get<Button>("Register/Button").interactable);
+            Assert.Equal("TournamentLogin", Engine.LoadedScene);
+        }
+    }
+
+    [Fact]
+    public async Task LoginChecksItsFieldsAndThePassword()
+    {
+        string name = Unique("bob");
+        string answer = await new HttpClient().GetStringAsync("http://127.0.0.1:18080/game/webservice.php?cmd=Register&username=" + name + "&email=b%40example.org&password=secret");
+        string id = answer.Split('[', ']')[3];
+        using (var s = new Scene("TournamentLogin", "Alice"))
+        {
+            s.Do("press Login/Button");
+            Assert.Equal("-Username Can't Be Empty \n-Password Can't Be Empty \n", Message(s, "Login"));
+            Assert.Equal(Color.red, s.Get<InputField>("Login/User").placeholder.color);
+
+            s.Do("type Login/User " + name);
+            s.Do("type Login/Password wrong");
+            s.Do("press Login/Button");
+            Assert.True(s.Until(() => Message(s, "Login") == "Invalid Login"));
+            Assert.True(s.Find("Login/Message").activeSelf);
+
+            s.Do("type Login/Password secret");
+            s.Do("press Login/Button");
+            Assert.True(s.Until(() => Engine.LoadedScene == "TournamentGame"));
+            Assert.Equal(id, PlayerPrefs.GetString("TournamentID"));
+            Assert.Equal(name, PlayerPrefs.GetString("Username"));
+        }
+    }
+
+    static Peer Registered(string user)
+    {
+        var peer = new Peer("TournamentLogin", "Main");
+        foreach (var (field, text) in new[] { ("User", user), ("Email", user + "@example.org"), ("Password", "pw"), ("Repeat", "pw") })
+            peer.Send("type Register/" + field + " " + text);
+        peer.Send("press Register/Button");
+        Assert.True(peer.WaitFor("Scene loaded: TournamentGame"));
+        return peer;
+    }
+
+    [Fact]
+    public void ATournamentMatchStartsABattleAndSendsItsWinner()
+    {
+        string hostName = Unique("alice"), guestName = Unique("bob");
+        using (var host = Registered(hostName))
+        {
+            Assert.True(host.Shows("ConnectingScreen/Canvas/BackgroundImage/RandomFacts", "shown \"Game Created [1].. Waiting For Player\"", 25), host.Output);
+            using (var guest = Registered(guestName))
+            {
+                Assert.True(guest.WaitFor("Server Joined", 25));
+                host.Send("press ConnectingScreen/StartBtn");
+                guest.Send("press ConnectingScreen/StartBtn");
+                Assert.True(host.Shows("ConnectingScreen/Player2/name", "shown \"" + guestName + "\""));
+                Assert.True(guest.Shows("ConnectingScreen/Player1/name", "shown \"" + hostName + "\""));
+                Assert.True(host.WaitFor("BATTLE ID #"));
+
+                guest.Send("press Board/Forfeit");
+                Assert.True(host.WaitFor("BATTLE END - Battle"));
+                Assert.True(servers.Process.WaitFor("Won By " + hostName));
+            }
+        }
+    }
+}
