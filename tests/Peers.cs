@@ -37,19 +37,29 @@ public class ChildProcess : IDisposable
 
     public void Send(string command) { process.StandardInput.WriteLine(command); }
 
-    /// <summary>Waits for a line, from the last one found on, that contains the text.</summary>
+    /// <summary>Waits for a line, from the last one this found on, that contains the text.</summary>
     public bool WaitFor(string text, float seconds = 10)
     {
+        int at = Find(text, mark, seconds);
+        if (at >= 0) mark = at + 1;
+        return at >= 0;
+    }
+
+    /// <summary>The index of the first line from the given one on that contains the text, or -1.</summary>
+    protected int Find(string text, int from, float seconds)
+    {
         var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (DateTime.UtcNow < end)
+        do
         {
             lock (lines)
-                for (int i = mark; i < lines.Count; i++)
-                    if (lines[i].Contains(text)) { mark = i + 1; return true; }
+                for (int i = from; i < lines.Count; i++)
+                    if (lines[i].Contains(text)) return i;
             Thread.Sleep(50);
-        }
-        return false;
+        } while (DateTime.UtcNow < end);
+        return -1;
     }
+
+    protected int Count { get { lock (lines) return lines.Count; } }
 
     public void Dispose()
     {
@@ -108,8 +118,9 @@ public sealed class Peer : ChildProcess
         var end = DateTime.UtcNow.AddSeconds(seconds);
         while (DateTime.UtcNow < end)
         {
+            int from = Count;
             Send("show " + path);
-            if (WaitFor(path + ": " + text, 0.3f)) return true;
+            if (Find(path + ": " + text, from, 0.3f) >= 0) return true;
         }
         return false;
     }
@@ -117,11 +128,11 @@ public sealed class Peer : ChildProcess
     /// <summary>The board as the peer prints it.</summary>
     public string Board()
     {
+        int from = Count;
         Send("board");
-        Assert.True(WaitFor("phase "));
-        Thread.Sleep(300);
-        var all = Output.Split('\n');
-        int at = Array.FindLastIndex(all, l => l.StartsWith("phase "));
-        return string.Join("\n", all.Skip(at).Take(9));
+        int at = Find("phase ", from, 10);
+        Assert.True(at >= 0);
+        Assert.True(Find("6  ", at, 5) >= 0);
+        return string.Join("\n", Output.Split('\n').Skip(at).Take(9));
     }
 }
