@@ -380,41 +380,20 @@ public static class Scenes
         board.Player2 = players[1];
         board.TextObject = textGo.transform;
 
-        if (tournament)
-        {
-            var cs = screen.AddComponent<TournamentConnectionScreen>();
-            var ti = face.AddComponent<TournamentInterface>();
-            Wire(cs, slots, startBtn, lfno, info, loading, face);
-            startBtn.onClick.AddListener(cs.PlayerReady);
-            lfno.onClick.AddListener(cs.LFNOCalled);
-            back.onClick.AddListener(cs.BackButtonCalled);
-            ti.LeaveDialog = leave.transform;
-            Press("Leave", leave.transform, ti.LeaveGame);
-            Press("NewGame", leave.transform, ti.NewGame);
-            Press("Close", leave.transform, ti.CloseLeaveDialog);
-        }
-        else
-        {
-            var cs = screen.AddComponent<ConnectionScreen>();
-            var oi = face.AddComponent<OnlineInterface>();
-            Wire(cs, slots, startBtn, lfno, info, loading, face);
-            startBtn.onClick.AddListener(cs.PlayerReady);
-            lfno.onClick.AddListener(cs.LFNOCalled);
-            back.onClick.AddListener(cs.BackButtonCalled);
-            oi.LeaveDialog = leave.transform;
-            Press("Leave", leave.transform, oi.LeaveGame);
-            Press("NewGame", leave.transform, oi.NewGame);
-            Press("Close", leave.transform, oi.CloseLeaveDialog);
-        }
+        // The two screens and interfaces name their fields and buttons' methods alike.
+        MonoBehaviour cs = tournament ? screen.AddComponent<TournamentConnectionScreen>() : screen.AddComponent<ConnectionScreen>();
+        MonoBehaviour oi = tournament ? face.AddComponent<TournamentInterface>() : face.AddComponent<OnlineInterface>();
+        var values = new object[] { slots[0], slots[1], startBtn.transform, lfno.transform, info.transform, loading.transform, face.transform };
+        var names = new[] { "Player1", "Player2", "StartBtn", "LFNO", "Info", "LoadingImage", "OnlineInterface" };
+        for (int i = 0; i < names.Length; i++) cs.GetType().GetField(names[i]).SetValue(cs, values[i]);
+        oi.GetType().GetField("LeaveDialog").SetValue(oi, leave.transform);
+        startBtn.onClick.AddListener(() => Engine.Send(cs, "PlayerReady"));
+        lfno.onClick.AddListener(() => Engine.Send(cs, "LFNOCalled"));
+        back.onClick.AddListener(() => Engine.Send(cs, "BackButtonCalled"));
+        Press("Leave", leave.transform, () => Engine.Send(oi, "LeaveGame"));
+        Press("NewGame", leave.transform, () => Engine.Send(oi, "NewGame"));
+        Press("Close", leave.transform, () => Engine.Send(oi, "CloseLeaveDialog"));
         // Nothing in the code starts a player: the start button does.
         startBtn.onClick.AddListener(board.InitializePlayer);
-    }
-
-    /// <summary>The lobby screen's Inspector fields (both screens name them alike).</summary>
-    static void Wire(MonoBehaviour screen, Transform[] slots, Button start, Button lfno, GameObject info, GameObject loading, GameObject face)
-    {
-        var values = new object[] { slots[0], slots[1], start.transform, lfno.transform, info.transform, loading.transform, face.transform };
-        var names = new[] { "Player1", "Player2", "StartBtn", "LFNO", "Info", "LoadingImage", "OnlineInterface" };
-        for (int i = 0; i < names.Length; i++) screen.GetType().GetField(names[i]).SetValue(screen, values[i]);
     }
 }
