@@ -167,7 +167,6 @@ public static class Scenes
         var go = Make("UserAdd", parent);
         var add = go.AddComponent<AddUserSetting>();
         add.NameField = Field("Input", go.transform);
-        add.Answer = Label("Answer", go.transform);
         Press("Add", go.transform, add.AddUser);
         return add;
     }

@@ -9,12 +9,10 @@ using UnityEngine.SceneManagement;
 public class AddUserSetting : MonoBehaviour {
 
     public InputField NameField;
-    public Text Answer;
 
     public void ResetAll()
     {
         NameField.text = string.Empty;
-        Answer.text = string.Empty;
     }
 
     public void AddUser()
@@ -31,7 +29,6 @@ public class AddUserSetting : MonoBehaviour {
         if (u.main)
             GameManager.Instance.FirstUser = u;
         GameManager.Instance.UserContainer.Save();
-        Answer.text = "User " + u.name + " Was Added";
 
         if (Application.loadedLevelName == "CreateMainUser")
             SceneManager.LoadScene("MainMenu");
