@@ -266,24 +266,27 @@ public static class Scenes
         credits.AddComponent<scrollCredits>().speed = 30;
     }
 
+    /// <summary>A form of the login scene: its hidden Message (with Text) and its Button.</summary>
+    static GameObject Form(string name, out Transform message)
+    {
+        var form = Make(name);
+        message = Make("Message", form.transform, false).transform;
+        Label("Text", message);
+        return Make("Button", form.transform);
+    }
+
     static void TournamentLogin()
     {
-        var login = Make("Login");
-        var loginMessage = Make("Message", login.transform, false);
-        Label("Text", loginMessage.transform);
-        var loginBtn = Make("Button", login.transform);
+        var loginBtn = Form("Login", out var loginMessage);
         var tl = loginBtn.AddComponent<TournamentLogin>();
-        tl.Message = loginMessage.transform;
-        tl.Inputs = new[] { Field("User", login.transform), Field("Password", login.transform) };
+        tl.Message = loginMessage;
+        tl.Inputs = new[] { "User", "Password" }.Select(n => Field(n, loginBtn.transform.parent)).ToArray();
         loginBtn.AddComponent<Button>().onClick.AddListener(tl.Validate);
 
-        var register = Make("Register");
-        var registerMessage = Make("Message", register.transform, false);
-        Label("Text", registerMessage.transform);
-        var registerBtn = Make("Button", register.transform);
+        var registerBtn = Form("Register", out var registerMessage);
         var tr = registerBtn.AddComponent<TournamentRegister>();
-        tr.Message = registerMessage.transform;
-        tr.Inputs = new[] { Field("User", register.transform), Field("Email", register.transform), Field("Password", register.transform), Field("Repeat", register.transform) };
+        tr.Message = registerMessage;
+        tr.Inputs = new[] { "User", "Email", "Password", "Repeat" }.Select(n => Field(n, registerBtn.transform.parent)).ToArray();
         registerBtn.AddComponent<Button>().onClick.AddListener(tr.Validate);
     }
 
