@@ -223,7 +223,7 @@ public class OnlineBoard : MonoBehaviour {
 			if(Network.isClient)
 			{
 
-				GetComponent<NetworkView>().RPC("RPCWinGame",RPCMode.Server,1);
+				GetComponent<NetworkView>().RPC("RPCWinGame",RPCMode.All,1);
 			
 			}
 			if(!Network.isClient && !Network.isServer)
@@ -242,7 +242,7 @@ public class OnlineBoard : MonoBehaviour {
 			}
 			if(Network.isClient)
 			{
-				GetComponent<NetworkView>().RPC("RPCWinGame",RPCMode.Server,2);
+				GetComponent<NetworkView>().RPC("RPCWinGame",RPCMode.All,2);
 			}
 			if(!Network.isClient && !Network.isServer)
 			{

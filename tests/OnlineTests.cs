@@ -85,6 +85,13 @@ public class OnlineTests
             // The message waits behind the turn messages still queued.
             Assert.True(host.Shows("TextObject/Canvas/Text", "shown \"The Winner Is Alice\"", 20));
             Assert.True(guest.Shows("TextObject/Canvas/Text", "shown \"The Winner Is Alice\"", 5));
+            // The game ends on the guest's own board too: a second forfeit there changes nothing.
+            string ended = Settled(host, guest);
+            Assert.Contains("phase EndGame", ended);
+            Assert.True(host.WaitFor("Winner : Player 1"));
+            guest.Send("press Board/Forfeit");
+            Assert.False(host.WaitFor("Winner : Player", 1));
+            Assert.Equal(ended, Settled(host, guest));
 
             guest.Send("quit");
             Assert.True(host.Shows("OnlineInterface/LeaveDialog", "shown"));

@@ -107,10 +107,16 @@ public class TournamentTests
                 Assert.True(host.Shows("ConnectingScreen/Player2/name", "shown \"" + guestName + "\""));
                 Assert.True(guest.Shows("ConnectingScreen/Player1/name", "shown \"" + hostName + "\""));
                 Assert.True(host.WaitFor("BATTLE ID #"));
+                string battle = host.Output.Split("BATTLE ID #")[1].Split('\n')[0];
+                Assert.True(guest.WaitFor("Game Phase: Choose Piece"));
 
                 guest.Send("press Board/Forfeit");
                 Assert.True(host.WaitFor("BATTLE END - Battle"));
-                Assert.True(servers.Process.WaitFor("Won By " + hostName));
+                Assert.True(servers.Process.WaitFor("Battle " + battle + " Won By " + hostName));
+                // The guest's game is over too: forfeiting again sends no second winner.
+                guest.Send("press Board/Forfeit");
+                Assert.False(host.WaitFor("BATTLE END", 1));
+                Assert.Single(servers.Process.Output.Split('\n'), l => l.Contains("EndBattle -> Battle " + battle + " "));
             }
         }
     }
