@@ -43,6 +43,7 @@ public static class Program
         string[] words = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         var before = Snapshot();
+        int built = Scenes.Built;
         GameObject target = words.Length > 1 ? Find(words[1]) : null;
         switch (words[0])
         {
@@ -62,7 +63,7 @@ public static class Program
             case "type":
             case "show":
                 if (target == null) { Console.WriteLine("no object " + (words.Length > 1 ? words[1] : "")); return true; }
-                if (words[0] == "click" && !Engine.Click(target)) Console.WriteLine("nothing to click at " + words[1]);
+                if (words[0] == "click" && !Engine.Click(OnSquare(target))) Console.WriteLine("nothing to click at " + words[1]);
                 if (words[0] == "press") Press(target, words.Length > 2 ? words[2] : null);
                 if (words[0] == "type") Type(target, words.Length > 2 ? words[2] : "");
                 if (words[0] == "show") { Console.WriteLine(Describe(target)); return true; }
@@ -73,7 +74,7 @@ public static class Program
         }
         Engine.Frame();
         var after = Snapshot();
-        bool loaded = !after.Keys.Any(before.ContainsKey) || after.Count - before.Count > 20;
+        bool loaded = Scenes.Built != built;
         foreach (var kv in after)
             if (before.TryGetValue(kv.Key, out var old) ? old != kv.Value : !loaded) Console.WriteLine("  " + kv.Key + ": " + kv.Value);
         if (loaded) Console.WriteLine("  scene " + Engine.LoadedScene + " built");
@@ -104,6 +105,17 @@ public static class Program
         }
         foreach (var script in go.GetComponents<MonoBehaviour>())
             Engine.Send(script, method);
+    }
+
+    /// <summary>What the mouse hits on a tile's square: a piece standing there whose collider is
+    /// on, else the tile.</summary>
+    static GameObject OnSquare(GameObject tile)
+    {
+        if (tile.GetComponent<Tile>() == null && tile.GetComponent<OnlineTile>() == null) return tile;
+        var p = tile.transform.position;
+        return Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.GetComponent<BoxCollider>() is BoxCollider c && c.enabled
+            && (o.GetComponent<GamePiece>() != null || o.GetComponent<OnlineGamePiece>() != null)
+            && o.transform.position.x == p.x && o.transform.position.z == p.z) ?? tile;
     }
 
     static void Type(GameObject go, string text)

@@ -43,8 +43,12 @@ public static class Scenes
         Engine.LoadNow(scene);
     }
 
+    /// <summary>How many scenes the builder has built.</summary>
+    public static int Built;
+
     static void Build(string scene)
     {
+        Built++;
         switch (scene)
         {
             case "MainMenu": MainMenu(); break;
@@ -181,6 +185,8 @@ public static class Scenes
         var dev = dialog.AddComponent<developmentDialog>();
         dev.HeaderText = Label("Header", dialog.transform).transform;
         Press("Close", dialog.transform, dev.CloseDialog);
+        // A menu button of a function still in development, wired as in the editor.
+        Press("Achievements", Make("Menu").transform, () => dialog.SetActive(true), () => dev.initDialog("Achievements"));
 
         var panel = Make("UserPanel");
         var menu = Make("Menu", panel.transform);

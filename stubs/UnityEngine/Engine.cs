@@ -49,6 +49,7 @@ namespace UnityEngine
         {
             var m = FindMethod(c.GetType(), message);
             if (m == null) return;
+            if (m.GetParameters().Length > arg.Length) { Debug.Log("Failed to call " + message + " of " + c.GetType().Name + ": it takes a parameter"); return; }
             Invoke(c, m, m.GetParameters().Length == 0 ? null : arg);
         }
 

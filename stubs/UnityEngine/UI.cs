@@ -35,6 +35,7 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>Its value stays between 0 and 1.</summary>
     public class Scrollbar : Behaviour
     {
         float current;
@@ -42,7 +43,7 @@ namespace UnityEngine.UI
         public float value
         {
             get { return current; }
-            set { current = value; onValueChanged.Invoke(); }
+            set { current = Math.Clamp(value, 0f, 1f); onValueChanged.Invoke(); }
         }
     }
 }
