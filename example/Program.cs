@@ -211,6 +211,7 @@ public static class Program
     {
         foreach (var p in pieces)
         {
+            if (p == null) continue; // a withered piece once removed
             var v = position(p);
             char c = p.tag == "Heart" ? char.ToUpper(letter) : p.tag == "Wither" ? 'w' : letter;
             cells[(int)v.x, (int)v.y] = c + (active(p) ? "*" : " ");

@@ -62,11 +62,10 @@ public class GamePiece : MonoBehaviour
             transform.GetComponent<Renderer>().material.color = Color.Lerp(transform.GetComponent<Renderer>().material.color, new Color(0.0f, 0.0f, 0.0f, 0.0f), .05f);
         }
 
-        // Color.black has alpha 1, so the fade toward transparent black above never matches this
-        // exactly; this only fires if the colour is set to opaque black elsewhere.
-        if(transform.GetComponent<Renderer>().material.color == Color.black)
+        // Once the fade above has reached transparent black, the withered piece is removed.
+        if(transform.GetComponent<Renderer>().material.color == new Color(0.0f, 0.0f, 0.0f, 0.0f))
         {
-            Destroy(Game.Instance.GetEnemy(transform).GetComponent<Player>().Pieces[0].gameObject);
+            Destroy(gameObject);
         }
     }
 
@@ -427,6 +426,9 @@ public class GamePiece : MonoBehaviour
                 if (visited.Count + 1 == Dragon.Count)
                 {
                     EndPiece.Add(pPiece);
+                    // The end piece is removed again so other paths can also end on it.
+                    stack.Remove(pPiece);
+                    visited.Remove(pPiece);
                 }
                 else if (TraversalAlgorithmMinusX2(pPiece) == true)
                 {

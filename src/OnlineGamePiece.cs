@@ -62,13 +62,10 @@ public class OnlineGamePiece : MonoBehaviour {
             transform.GetComponent<Renderer>().material.color = Color.Lerp(transform.GetComponent<Renderer>().material.color, new Color(0, 0, 0, 0), 0.05f);
         }
         
-        // Exact colour equality; the Wither lerp works toward transparent black, so a piece whose
-        // colour was already opaque black also matches here.
-        if(transform.GetComponent<Renderer>().material.color == Color.black)
+        // Once the Wither lerp has reached transparent black, the withered piece is removed.
+        if(transform.GetComponent<Renderer>().material.color == new Color(0, 0, 0, 0))
         {
-            // This destroys the first piece of the enemy player, not this piece, and it throws if
-            // that list is empty.
-            Destroy(transform.parent.GetComponent<OnlineBoard>().GetEnemy(transform).GetComponent<OnlinePlayer>().Pieces[0].gameObject);
+            Destroy(gameObject);
         }
 	}
 

@@ -140,6 +140,9 @@ public class LocalGameTests
             Assert.Equal("Wither", s.Find("Player2/Piece3").tag);
             Assert.False(s.Get<Player>("Player1").Active || s.Get<Player>("Player2").Active);
             Assert.Contains("Winner : Player1", s.Log);
+            // The withered heart fades out and is removed; the winner keeps every piece.
+            Assert.True(s.Until(() => s.Find("Player2/Piece3") == null, 10));
+            Assert.All(s.Get<Player>("Player1").Pieces, p => Assert.True(p != null));
         }
         // Taken: the heart itself is the piece taken over.
         using (var s = Start())
@@ -192,6 +195,22 @@ public class LocalGameTests
             Assert.True(Piece(s, "Player1/Piece0").Active);
             Assert.True(Piece(s, "Player1/Piece1").Active);
             Assert.True(Piece(s, "Player1/Piece2").Active);
+        }
+        using (var s = Start())
+        {
+            // A star with one longer leg, (4,5) taken from the enemy: from the leaf (3,2) only
+            // (4,5) ends a walk of four, so only the squares around it open.
+            Arrange(s, "Player1", At(5, 2), At(3, 2), At(4, 3), At(4, 4));
+            Arrange(s, "Player2", At(9, 6), At(4, 5), At(8, 0));
+            var taken = s.Find("Player2/Piece0").transform;
+            s.Get<Player>("Player2").Pieces.Remove(taken);
+            taken.parent = s.Find("Player1").transform;
+            s.Get<Player>("Player1").Pieces.Add(taken);
+            Game.Instance.SwitchPlayer(Game.Instance.Player1);
+            Assert.True(s.Get<Player>("Player1").NoMove);
+            s.Do("click Player1/Piece0");
+            Assert.Equal(new[] { taken }, Piece(s, "Player1/Piece0").EndPiece);
+            Assert.Equal("3x4 3x5 3x6 4x6 5x4 5x5 5x6", OpenTiles(s));
         }
     }
 

@@ -160,6 +160,20 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AWitheredPieceFadesOutAndIsRemoved()
+    {
+        using (var s = new Scene("OnlineGame", "Alice"))
+        {
+            var board = s.Get<OnlineBoard>("Board");
+            s.Find("Board/Player2/Piece3").tag = "Wither";
+            Assert.True(s.Until(() => s.Find("Board/Player2/Piece3") == null, 10), s.Log);
+            Assert.Equal(4, board.Player1.GetComponent<OnlinePlayer>().Pieces.Count(p => p != null));
+            Assert.Equal(3, board.Player2.GetComponent<OnlinePlayer>().Pieces.Count(p => p != null));
+            Assert.DoesNotContain("B ", Program.Board());
+        }
+    }
+
+    [Fact]
     public void AWrongPasswordDoesNotConnect()
     {
         using (var host = new Peer("OnlineGame", "Alice"))

@@ -39,7 +39,12 @@ namespace UnityEngine
             t = Math.Clamp(t, 0f, 1f);
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
-        public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+        // Nearly equal colours compare equal, as in the engine.
+        public static bool operator ==(Color x, Color y)
+        {
+            float r = x.r - y.r, g = x.g - y.g, b = x.b - y.b, a = x.a - y.a;
+            return r * r + g * g + b * b + a * a < 1e-10f;
+        }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
     }
 
