@@ -29,8 +29,8 @@ public class GameServer : MonoBehaviour
 			}
 			else if (readyToBeServer == true)
 			{
-				// A request made before the NAT result was known is retried each frame until it
-				// can run.
+				// A request made before the NAT result was known runs once the result is in.
+				readyToBeServer = false;
 				IsReadyToBeServer();
 			}
 		}

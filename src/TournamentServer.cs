@@ -29,6 +29,7 @@ public class TournamentServer : MonoBehaviour {
 			NatStatus = transform.parent.FindChild("Client").GetComponent<TournamentClient>().NatStatus;
 		}else if (readyToBeServer == true)
 		{
+			readyToBeServer = false;
 			IsReadyToBeServer();
 		}
 	   }

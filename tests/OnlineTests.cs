@@ -160,6 +160,24 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AHostingRequestMadeBeforeTheNatStatusIsKnownRunsOnceItSettles()
+    {
+        foreach (string scene in new[] { "OnlineGame", "TournamentGame" })
+            using (var s = new Scene(scene, "Alice"))
+            {
+                var server = GameManager.Instance.transform.FindChild("Server");
+                MonoBehaviour host = scene == "OnlineGame" ? server.GetComponent<GameServer>() : server.GetComponent<TournamentServer>();
+                host.GetType().GetField("NatStatus").SetValue(host, ConnectionTesterStatus.Undetermined);
+                Engine.Send(host, "IsReadyToBeServer");
+                Assert.False(Network.isServer);
+                s.Run(0.5f);
+                Assert.True(Network.isServer, scene);
+                Assert.Single(s.Log.Split('\n'), l => l.Contains("CREATEQUICKSERVER"));
+                Engine.Send(host, "CloseServer");
+            }
+    }
+
+    [Fact]
     public void AWitheredPieceFadesOutAndIsRemoved()
     {
         using (var s = new Scene("OnlineGame", "Alice"))
