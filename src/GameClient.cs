@@ -166,11 +166,13 @@ public class GameClient : MonoBehaviour
 
             // Since hostData.Count can never be below zero, only refreshingTrys controls this
             // loop.
-            while (refreshingTrys >= 1 || hostData.Count < 0)
+            while (refreshingTrys >= 1 || (hostData != null && hostData.Count < 0))
             {
                 refreshing = true; 
                 Debug.Log("Start Refreshing...");
                 GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<Text>().text = "Refreshing Game List...";
+                // Each pass waits for the answer to its own request.
+                HostList = false;
                 if (QuickHost)
                 {
                     MasterServer.RequestHostList(QGameType);
@@ -180,8 +182,6 @@ public class GameClient : MonoBehaviour
                     MasterServer.RequestHostList(GameType);
                 }
 
-                // HostList is never set back to false here, so from the second pass on this wait
-                // ends at once.
                 while (!HostList)
                 {
                     yield return new WaitForEndOfFrame();
@@ -306,6 +306,7 @@ public class GameClient : MonoBehaviour
             // hosting.
             inqeue = true;
             refreshingTrys = 3;
+            failedConnectionCount = 0;
             QuickHost = true;
             StartCoroutine("RefreshHostList");
         }
@@ -320,8 +321,7 @@ public class GameClient : MonoBehaviour
             // later peers.
             Network.RemoveRPCsInGroup(1);
             Network.Disconnect();
-            // hostData is set to null here. The Update check allows for null, but RefreshHostList
-            // reads hostData.Count, so a list is needed again before another refresh.
+            // hostData is set to null here. The Update check and RefreshHostList allow for null.
             hostData = null;
         }
     }
@@ -352,18 +352,21 @@ public class GameClient : MonoBehaviour
             {
                 Debug.Log("Nat Failed");
                 GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<Text>().text = "Nat Failed Trying to Initialize Connection: ";
+                Application.LoadLevel(Application.loadedLevel);
             }
-            else if (error == NetworkConnectionError.ConnectionFailed)
+            else if (error == NetworkConnectionError.ConnectionFailed && failedConnectionCount < 3)
             {
                 Debug.Log("Connection Failed");
                 // A plain connection failure retries the remembered host with the quick match
-                // password.
+                // password, three times at most.
+                failedConnectionCount++;
                 JoinServer(myHD, QPass);
             }
             else
             {
                 GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<Text>().text = "You Could Not Connect To Found Game: " + error;
-                // Any other error reloads the scene, which starts the search again.
+                // Any other error, or a host that kept failing, reloads the scene, which starts the
+                // search again.
                 Application.LoadLevel(Application.loadedLevel);
             }
         }
@@ -417,7 +420,7 @@ public class GameClient : MonoBehaviour
         Debug.Log("Disconnected from server: " + info);
         // Shows the message only for a normal disconnect while still searching and while the
         // connecting screen is active.
-        if (this.enabled == true && inqeue == true && info.ToString() == "Disconnected" && GameObject.Find("ConnectingScreen").gameObject.activeSelf == true)
+        if (this.enabled == true && inqeue == true && info.ToString() == "Disconnected" && GameObject.Find("ConnectingScreen") != null)
         {
             GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<Text>().text = "Player Has Disconnected";
         }

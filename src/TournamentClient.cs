@@ -123,11 +123,12 @@ public class TournamentClient : MonoBehaviour {
                 yield return new WaitForEndOfFrame();
             }
 
-            while (refreshingTrys >= 1 || hostData.Count < 0)
+            while (refreshingTrys >= 1 || (hostData != null && hostData.Count < 0))
             {
                 refreshing = true;
                 Debug.Log("Start Refreshing...");
                 GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<UnityEngine.UI.Text>().text = "Refreshing Game List...";
+                HostList = false;
                 if (QuickHost)
                     MasterServer.RequestHostList(QGameType);
                 else
@@ -271,10 +272,12 @@ public class TournamentClient : MonoBehaviour {
             {
                 Debug.Log("Nat Failed");
                 GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<UnityEngine.UI.Text>().text = "Nat Failed Trying to Initialize Connection: ";
+                Application.LoadLevel(Application.loadedLevel);
             }
             else if (error == NetworkConnectionError.ConnectionFailed)
             {
                 Debug.Log("Connection Failed");
+                Application.LoadLevel(Application.loadedLevel);
             }
             else
             {
@@ -333,7 +336,7 @@ public class TournamentClient : MonoBehaviour {
 
         if(enabled && inqeue)
         { 
-            if (info.ToString()== "Disconnected" && GameObject.Find("ConnectingScreen").gameObject.activeSelf)
+            if (info.ToString()== "Disconnected" && GameObject.Find("ConnectingScreen") != null)
             {
                    GameObject.Find("ConnectingScreen").transform.FindChild("Canvas").FindChild("BackgroundImage").FindChild("RandomFacts").GetComponent<UnityEngine.UI.Text>().text = "Player Has Disconnected";
             }

@@ -92,6 +92,9 @@ public class TournamentLogin : MonoBehaviour {
 	void Login()
 	{
 		Debug.Log("Login");
-		login = new WWW("http://game-service.example/game/webservice.php?cmd=Login&username="+WWW.EscapeURL(Inputs[0].text)+"&password="+WWW.EscapeURL(Inputs[1].text));
+		// The password travels in the body of a POST, not in the URL.
+		WWWForm form = new WWWForm();
+		form.AddField("password", Inputs[1].text);
+		login = new WWW("http://game-service.example/game/webservice.php?cmd=Login&username="+WWW.EscapeURL(Inputs[0].text), form);
 	}
 }

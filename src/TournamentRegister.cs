@@ -22,7 +22,7 @@ public class TournamentRegister : MonoBehaviour {
 				{
 					StartRegister = false;
 					GetComponent<Button>().interactable = true;
-					if(!WebRegister.text.Contains("Error"))
+					if(WebRegister.text.Contains("New User Created Successfully"))
 					{
 						var splitted = WebRegister.text.Split(new string[] { "New User Created Successfully[id][", "]<br>"}, System.StringSplitOptions.RemoveEmptyEntries);
 						 Debug.Log("REGISTER: " + splitted[0]);
@@ -53,7 +53,7 @@ public class TournamentRegister : MonoBehaviour {
 					{
 						StartCheck = false;
 						Debug.Log("Username Already In Use");
-						Message.FindChild("Text").GetComponent<Text>().text+="*Sorry Username Is Already In Use \n";
+						Message.FindChild("Text").GetComponent<Text>().text+=check.text.Contains("TRUE") ? "*Sorry Username Is Already In Use \n" : check.text;
 						Message.gameObject.SetActive(true);
 						GetComponent<Button>().interactable = true;
 					}
@@ -150,6 +150,10 @@ public class TournamentRegister : MonoBehaviour {
 	{
 		StartRegister = true;
 		Debug.Log("Register");
-		WebRegister = new WWW("http://game-service.example/game/webservice.php?cmd=Register&username="+WWW.EscapeURL(Inputs[0].text)+"&email="+WWW.EscapeURL(Inputs[1].text)+"&password="+WWW.EscapeURL(Inputs[2].text));
+		// The e-mail address and the password travel in the body of a POST, not in the URL.
+		WWWForm form = new WWWForm();
+		form.AddField("email", Inputs[1].text);
+		form.AddField("password", Inputs[2].text);
+		WebRegister = new WWW("http://game-service.example/game/webservice.php?cmd=Register&username="+WWW.EscapeURL(Inputs[0].text), form);
 	}
 }

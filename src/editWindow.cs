@@ -25,9 +25,8 @@ public class editWindow : MonoBehaviour {
 
     public void SaveChanges()
     {
-        // Reads the InputField's child Text rather than the field itself, so this relies on a
-        // child named "Text".
-        User.name = NameField.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text;
+        // Reads the field's own value: its child Text shows only what fits, or masked characters.
+        User.name = NameField.GetComponent<UnityEngine.UI.InputField>().text;
         GameManager.Instance.UserContainer.Save();
 
         answer.GetComponent<UnityEngine.UI.Text>().text = "Changes were Saved";

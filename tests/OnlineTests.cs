@@ -102,14 +102,14 @@ public class OnlineTests
     }
 
     /// <summary>Hosts registered straight with the master stand-in, kept while the test runs.</summary>
-    static List<TcpClient> Register(params string[] hosts)
+    static List<TcpClient> Register(string type, params string[] hosts)
     {
         var open = new List<TcpClient>();
         foreach (string h in hosts)
         {
             var tcp = new TcpClient("127.0.0.1", 14040) { ReceiveTimeout = 5000 };
             var writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
-            writer.WriteLine("REGISTER\t" + Guid.NewGuid().ToString("N") + "\tTheDragonCodeQuickGame\tQuick Game\t" + h + "\tFalse");
+            writer.WriteLine("REGISTER\t" + Guid.NewGuid().ToString("N") + "\t" + type + "\tQuick Game\t" + h + "\tFalse");
             Assert.Equal("OK", new StreamReader(tcp.GetStream()).ReadLine());
             open.Add(tcp);
         }
@@ -120,7 +120,7 @@ public class OnlineTests
     public void TheHostListKeepsTheGamesThisNatCanReachAndSkipsFullOnes()
     {
         // comment, port, players, limit
-        var open = Register("1\t1\t1\t2", "2\t2\t1\t2", "3\t3\t1\t2", "1\t4\t2\t2");
+        var open = Register("TheDragonCodeQuickGame", "1\t1\t1\t2", "2\t2\t1\t2", "3\t3\t1\t2", "1\t4\t2\t2");
         try
         {
             foreach (var (nat, found) in new[] { ("LimitedNATPunchthroughSymmetric", 1), ("LimitedNATPunchthroughPortRestricted", 2), ("PublicIPIsConnectable", 3) })
@@ -134,6 +134,29 @@ public class OnlineTests
         {
             Environment.SetEnvironmentVariable("UNITY_NAT_STATUS", null);
             open.ForEach(t => t.Close());
+        }
+    }
+
+    [Fact]
+    public void AGameThatRefusesTheConnectionIsGivenUpAndTheSearchStartsAgain()
+    {
+        // A listed game on a port where nothing listens: the quick match tries it four times in
+        // all, the tournament once.
+        foreach (var (scene, type, tries) in new[] { ("OnlineGame", "TheDragonCodeQuickGame", 4), ("TournamentGame", "TheDragonCodeTournament", 1) })
+        {
+            var open = Register(type, "1\t1\t1\t2");
+            try
+            {
+                using (var s = new Scene(scene, "Alice"))
+                {
+                    Assert.True(s.Until(() => s.Log.Split("Scene loaded: " + scene).Length == 3, 25), s.Log);
+                    Assert.Equal(tries, s.Log.Split("Joining Server With 1 Players").Length - 1);
+                }
+            }
+            finally
+            {
+                open.ForEach(t => t.Close());
+            }
         }
     }
 

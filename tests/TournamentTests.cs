@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,13 +57,43 @@ public class TournamentTests
             Assert.True(s.Get<Button>("Register/Button").interactable);
             Assert.Equal("TournamentLogin", Engine.LoadedScene);
         }
+        // A web service that takes the name, then sends no answer to the registration itself.
+        var web = new HttpListener();
+        web.Prefixes.Add("http://127.0.0.1:18081/");
+        web.Start();
+        Task.Run(() =>
+        {
+            for (var c = web.GetContext(); ; c = web.GetContext())
+            {
+                if (c.Request.QueryString["cmd"] == "CheckUsername") c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("FALSE"));
+                c.Response.Close();
+            }
+        });
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "game-service.example=127.0.0.1:18081");
+        try
+        {
+            using (var s = new Scene("TournamentLogin", "Alice"))
+            {
+                Register(s, Unique("carol"), "carol@example.org", "pw", "pw");
+                Assert.True(s.Until(() => s.Find("Register/Message").activeSelf), s.Log);
+                Assert.Equal("TournamentLogin", Engine.LoadedScene);
+                Assert.DoesNotContain("Exception", s.Log);
+                Assert.Equal("", PlayerPrefs.GetString("TournamentID"));
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", Servers.Hosts);
+            web.Close();
+        }
     }
 
     [Fact]
     public async Task LoginChecksItsFieldsAndThePassword()
     {
         string name = Unique("bob");
-        string answer = await new HttpClient().GetStringAsync("http://127.0.0.1:18080/game/webservice.php?cmd=Register&username=" + name + "&email=b%40example.org&password=secret");
+        var form = new FormUrlEncodedContent(new[] { KeyValuePair.Create("email", "b@example.org"), KeyValuePair.Create("password", "secret") });
+        string answer = await (await new HttpClient().PostAsync("http://127.0.0.1:18080/game/webservice.php?cmd=Register&username=" + name, form)).Content.ReadAsStringAsync();
         string id = answer.Split('[', ']')[3];
         using (var s = new Scene("TournamentLogin", "Alice"))
         {

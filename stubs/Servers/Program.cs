@@ -2,7 +2,8 @@
 // - the master server: the host list that the engine stand-in's MasterServer registers with and
 //   polls (a LIST a connection; a host's REGISTER connection stays open while it is listed);
 // - the web service that the tournament code calls (webservice.php: Register, CheckUsername,
-//   Login, StartBattle, EndBattle).
+//   Login, StartBattle, EndBattle); a password and an e-mail address are read from a POST's form
+//   body, never from the URL.
 // Usage: Servers [masterPort] [webPort]   (defaults 4040 and 8080)
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 
 public static class Program
 {
@@ -87,15 +89,16 @@ public static class Program
     static void Serve(HttpListenerContext context)
     {
         var q = context.Request.QueryString;
+        var form = HttpUtility.ParseQueryString(context.Request.HasEntityBody ? new StreamReader(context.Request.InputStream).ReadToEnd() : "");
         string answer;
-        lock (accounts) answer = context.Request.Url.AbsolutePath.EndsWith("/webservice.php") ? Command(q) : "Error: Unknown Page";
+        lock (accounts) answer = context.Request.Url.AbsolutePath.EndsWith("/webservice.php") ? Command(q, form) : "Error: Unknown Page";
         Console.WriteLine("web: " + q["cmd"] + " -> " + answer);
         byte[] body = Encoding.UTF8.GetBytes(answer);
         context.Response.OutputStream.Write(body, 0, body.Length);
         context.Response.Close();
     }
 
-    static string Command(System.Collections.Specialized.NameValueCollection q)
+    static string Command(System.Collections.Specialized.NameValueCollection q, System.Collections.Specialized.NameValueCollection form)
     {
         Account user = accounts.FirstOrDefault(a => a.name == q["username"]);
         switch (q["cmd"])
@@ -103,15 +106,15 @@ public static class Program
             case "CheckUsername":
                 return user != null ? "TRUE" : "FALSE";
             case "Register":
-                if (string.IsNullOrEmpty(q["username"]) || string.IsNullOrEmpty(q["password"]))
+                if (string.IsNullOrEmpty(q["username"]) || string.IsNullOrEmpty(form["password"]))
                     return "Error: Missing Username Or Password";
                 if (user != null)
                     return "Error: Username Already In Use";
-                var account = new Account { id = accounts.Count + 1, name = q["username"], email = q["email"], password = q["password"] };
+                var account = new Account { id = accounts.Count + 1, name = q["username"], email = form["email"], password = form["password"] };
                 accounts.Add(account);
                 return "New User Created Successfully[id][" + account.id + "]<br>";
             case "Login":
-                return user != null && user.password == q["password"] ? "TRUE - [" + user.id + "]" : "FALSE";
+                return user != null && user.password == form["password"] ? "TRUE - [" + user.id + "]" : "FALSE";
             case "StartBattle":
                 if (Known(q["player1"]) == null || Known(q["player2"]) == null)
                     return "Error: Unknown Player";
