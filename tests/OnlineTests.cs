@@ -215,6 +215,40 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AGuestWhoLeavesTheLobbyOrTheMatchLeavesTheHostANewSearchOrTheWin()
+    {
+        foreach (var (scene, password) in new[] { ("OnlineGame", "QUICK_GAME_PASSWORD"), ("TournamentGame", "TOURNAMENT_PASSWORD_PLACEHOLDER") })
+            using (var s = new Scene(scene, "Alice"))
+            {
+                var server = GameManager.Instance.transform.FindChild("Server");
+                MonoBehaviour host = scene == "OnlineGame" ? server.GetComponent<GameServer>() : server.GetComponent<TournamentServer>();
+                MonoBehaviour screen = scene == "OnlineGame" ? s.Get<ConnectionScreen>("ConnectingScreen") : s.Get<TournamentConnectionScreen>("ConnectingScreen");
+                host.GetType().GetField("NatStatus").SetValue(host, ConnectionTesterStatus.PublicIPIsConnectable);
+                foreach (bool started in new[] { false, true })
+                {
+                    Engine.Send(host, "IsReadyToBeServer");
+                    int joined = s.Log.Split("Client Has Connected").Length;
+                    using (var guest = new TcpClient("127.0.0.1", 15790))
+                    {
+                        new StreamWriter(guest.GetStream()) { AutoFlush = true }.WriteLine("HELLO\t" + password);
+                        Assert.True(s.Until(() => s.Log.Split("Client Has Connected").Length > joined), s.Log);
+                        if (started)
+                        {
+                            Engine.Send(screen, "ReadyPlayer1", "Alice", 0);
+                            Engine.Send(screen, "ReadyPlayer2", "Bob", 0);
+                        }
+                    }
+                    Assert.True(s.Until(() => !Network.isServer), s.Log);
+                    s.Run(0.1f);
+                }
+                Assert.True(s.Find("ConnectingScreen/LFNO").activeSelf, scene);
+                Assert.False(s.Find("ConnectingScreen/StartBtn").activeSelf);
+                Assert.Single(s.Log.Split('\n'), l => l.Contains("Winner : Player 1"));
+                Assert.True(s.Find("OnlineInterface/LeaveDialog").activeSelf);
+            }
+    }
+
+    [Fact]
     public void AWrongPasswordDoesNotConnect()
     {
         using (var host = new Peer("OnlineGame", "Alice"))
