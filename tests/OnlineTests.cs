@@ -182,15 +182,22 @@ public class OnlineTests
         }
     }
 
+    /// <summary>The server component the scene uses (quick match or tournament), given a NAT status.</summary>
+    static MonoBehaviour Host(string scene, ConnectionTesterStatus nat)
+    {
+        var server = GameManager.Instance.transform.FindChild("Server");
+        MonoBehaviour host = scene == "OnlineGame" ? server.GetComponent<GameServer>() : server.GetComponent<TournamentServer>();
+        host.GetType().GetField("NatStatus").SetValue(host, nat);
+        return host;
+    }
+
     [Fact]
     public void AHostingRequestMadeBeforeTheNatStatusIsKnownRunsOnceItSettles()
     {
         foreach (string scene in new[] { "OnlineGame", "TournamentGame" })
             using (var s = new Scene(scene, "Alice"))
             {
-                var server = GameManager.Instance.transform.FindChild("Server");
-                MonoBehaviour host = scene == "OnlineGame" ? server.GetComponent<GameServer>() : server.GetComponent<TournamentServer>();
-                host.GetType().GetField("NatStatus").SetValue(host, ConnectionTesterStatus.Undetermined);
+                var host = Host(scene, ConnectionTesterStatus.Undetermined);
                 Engine.Send(host, "IsReadyToBeServer");
                 Assert.False(Network.isServer);
                 s.Run(0.5f);
@@ -220,10 +227,8 @@ public class OnlineTests
         foreach (var (scene, password) in new[] { ("OnlineGame", "QUICK_GAME_PASSWORD"), ("TournamentGame", "TOURNAMENT_PASSWORD_PLACEHOLDER") })
             using (var s = new Scene(scene, "Alice"))
             {
-                var server = GameManager.Instance.transform.FindChild("Server");
-                MonoBehaviour host = scene == "OnlineGame" ? server.GetComponent<GameServer>() : server.GetComponent<TournamentServer>();
+                var host = Host(scene, ConnectionTesterStatus.PublicIPIsConnectable);
                 MonoBehaviour screen = scene == "OnlineGame" ? s.Get<ConnectionScreen>("ConnectingScreen") : s.Get<TournamentConnectionScreen>("ConnectingScreen");
-                host.GetType().GetField("NatStatus").SetValue(host, ConnectionTesterStatus.PublicIPIsConnectable);
                 foreach (bool started in new[] { false, true })
                 {
                     Engine.Send(host, "IsReadyToBeServer");
